@@ -401,10 +401,10 @@ namespace vspd_ctrl
 
 			ptr = outBuffer;
 			// Each NextOffset is relative to the current record, so ptr advances by it; the walk
-			// stops once the next offset read is not positive.
-			offsetNext = Marshal.ReadInt32(ptr, 0);
+			// stops after the record whose NextOffset is not positive.
 			do
 			{
+				offsetNext = Marshal.ReadInt32(ptr, 0);
 				offsetName = Marshal.ReadInt32(ptr, sizeof(int));
 				// Records with a zero name offset are skipped; so are ports whose own query
 				// returns null.
@@ -418,14 +418,13 @@ namespace vspd_ctrl
 						list.Add(pInfo);
 				}
 				ptr = ptr + offsetNext;
-				offsetNext = Marshal.ReadInt32(ptr, 0);
 			} while (offsetNext > 0);
 
 			Marshal.FreeHGlobal(outBuffer);
 
 			return list;
 			}catch{
-				return list;
+				return null;
 			}
 
 		}
@@ -464,7 +463,11 @@ namespace vspd_ctrl
 			inBuffer = Marshal.AllocHGlobal(length);
 			for (int i = 0; i < accessList.Count;i++ ){
 				Marshal.WriteInt32(inBuffer, Marshal.OffsetOf(typeof(_PROGRAM_ACCESS), "AccessState").ToInt32() + (Marshal.SizeOf(typeof(_PROGRAM_ACCESS)) * i), accessList[i].AccessState);
-				// A null Mask throws from Encoding.GetBytes.
+				// A null Mask fails the whole call.
+				if (accessList[i].Mask == null){
+					Marshal.FreeHGlobal(inBuffer);
+					return false;
+				}
 				data = Encoding.Unicode.GetBytes(accessList[i].Mask);
 				// The UTF-16 mask plus its 2-byte terminator must end at or before AccessState;
 				// one overlong mask fails the whole call.

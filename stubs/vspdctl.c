@@ -215,7 +215,7 @@ static void write_record(char *out, const struct port *p, uint32_t next_offset)
 /*
  * The request starts with an int32 size and an int32 kind: kind 2 (size 264, UTF-16LE port name
  * from byte 8) asks for that port's record, kind 1 (size 8) for every port's, chained by
- * next_offset and closed by a record whose next_offset and name_offset are 0.
+ * next_offset, the last with next_offset 0; with no ports it is one record of zeros.
  */
 int QueryBus(const char *in, uint32_t in_size, char *out, uint32_t out_size)
 {
@@ -237,7 +237,7 @@ int QueryBus(const char *in, uint32_t in_size, char *out, uint32_t out_size)
 		return 1;
 	}
 	if (kind == 1 && size == 8) {
-		uint32_t total = RECORD_SIZE;
+		uint32_t total = port_count ? 0 : RECORD_SIZE;
 		for (int i = 0; i < port_count; i++)
 			total += record_size(&ports[i]);
 		if (total > out_size)
@@ -245,10 +245,11 @@ int QueryBus(const char *in, uint32_t in_size, char *out, uint32_t out_size)
 		uint32_t offset = 0;
 		for (int i = 0; i < port_count; i++) {
 			uint32_t length = record_size(&ports[i]);
-			write_record(out + offset, &ports[i], length);
+			write_record(out + offset, &ports[i], i + 1 < port_count ? length : 0);
 			offset += length;
 		}
-		memset(out + offset, 0, RECORD_SIZE);
+		if (!port_count)
+			memset(out, 0, RECORD_SIZE);
 		return 1;
 	}
 	return fail(ERROR_INVALID_PARAMETER);
