@@ -240,7 +240,6 @@ namespace vspd_ctrl
 			StringBuilder p1 = new StringBuilder(Port1);
 			StringBuilder p2 = new StringBuilder(Port2);
 			bool ret = _CreatePair(p1,p2);
-			int err = Marshal.GetLastWin32Error();
 			Thread.Sleep(500);
 			return ret;
 		}
