@@ -377,7 +377,7 @@ namespace vspd_ctrl
 
 			// Same 0x7a doubling retry as the per-port overload; other errors return null rather
 			// than an empty list.
-			while (!_QueryBus(inBuffer, (uint)(sizeof(int) * 2), outBuffer, outBufferSize))
+			while (!_QueryBus(inBuffer, sizeof(int) * 2, outBuffer, outBufferSize))
 			{
 				err = Marshal.GetLastWin32Error();
 				if (err == 0x7a)
@@ -476,7 +476,7 @@ namespace vspd_ctrl
 				}
 				// Mask bytes go at the entry start, then a 2-byte NUL right after them.
 				Marshal.Copy(data,0,inBuffer+(Marshal.SizeOf(typeof(_PROGRAM_ACCESS)) * i), data.Length);
-				Marshal.WriteInt16(inBuffer, (Marshal.SizeOf(typeof(_PROGRAM_ACCESS)) * i)+data.Length,(short) 0);
+				Marshal.WriteInt16(inBuffer, (Marshal.SizeOf(typeof(_PROGRAM_ACCESS)) * i)+data.Length,0);
 			}
 			StringBuilder p1 = new StringBuilder(Port);
 			bool ret = _SetAccessList(p1, inBuffer, length);
